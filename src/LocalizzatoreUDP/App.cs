@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace LocalizzatoreUDP
+{
+	/// <summary>
+	/// Logica di interazione per App.xaml
+	/// </summary>
+	public partial class App : System.Windows.Application
+	{
+	}
+}
