@@ -126,6 +126,9 @@ namespace LocalizzatoreUDP
 			/////Preparazione del modo per invio dati
 			using (UdpClient invio = new UdpClient())
 			{
+				/////Abilitazione dell'invio all'indirizzo di broadcast
+				invio.EnableBroadcast = true;
+
 				/////Conversione del messaggio in byte
 				byte[] bytesDaInviare = Encoding.UTF8.GetBytes(messaggio);
 
