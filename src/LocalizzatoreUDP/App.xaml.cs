@@ -5,7 +5,7 @@ namespace LocalizzatoreUDP
 	/// <summary>
 	/// Logica di interazione per App.xaml
 	/// </summary>
-	public partial class App : System.Windows.Application
+	public partial class App : Application
 	{
 	}
 }
